@@ -28,6 +28,6 @@ public class SceneChanger : MonoBehaviour
     {
         // Application.Quit has no effect in the editor, so only the log line shows there.
         Application.Quit();
-        Debug.Log("Game is exiting");
+        UnityEngine.Debug.Log("Game is exiting");
     }
 }
