@@ -70,11 +70,13 @@ public class Building : MonoBehaviour
         {
             myFiles = Directory.GetFiles("building");
         }
+        Array.Sort(myFiles);
 
         //Удаление последнего элемента массива (там содержится xml файл с информацией о координатах области)
         List<string> paths = new List<string>();
-        // Directory.GetFiles returns names in no guaranteed order; the loop always drops whichever
-        // name comes last, and an empty directory yields an empty list because Length - 1 is -1.
+        // Directory.GetFiles returns names in no guaranteed order, so they are sorted above: the
+        // files named by id come before area.xml, which is last and dropped. An empty directory
+        // yields an empty list because Length - 1 is -1.
         for (int path = 0; path < myFiles.Length - 1; path++)
         {
             paths.Add(myFiles[path]);
@@ -458,6 +460,7 @@ public class Building : MonoBehaviour
     private void Highway()
     {
         string[] myFiles = Directory.GetFiles("highway");
+        Array.Sort(myFiles);
 
         //Удаление последнего элемента массива (там содержится xml файл с информацией о координатах области)
         List<string> paths = new List<string>();

@@ -17,7 +17,7 @@ public class Floor : MonoBehaviour
     
     private void Awake()
     {
-        
+        myProcess = Process.Start(@"Release\osm.exe");
     }
 	
     private void Start()

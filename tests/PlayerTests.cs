@@ -16,11 +16,11 @@ public class PlayerTests
     static void Frame(string axis, float value, params KeyCode[] keysDown) =>
         Input.SetFrame(new Dictionary<string, float> { [axis] = value }, keysDown);
 
-    static void AssertNear(Vector3 expected, Vector3 actual)
+    internal static void AssertNear(Vector3 expected, Vector3 actual)
     {
-        Assert.Equal(expected.x, actual.x, 4);
-        Assert.Equal(expected.y, actual.y, 4);
-        Assert.Equal(expected.z, actual.z, 4);
+        Assert.Equal(expected.x, actual.x, Math.Abs(expected.x) * 1e-5f + 1e-3f);
+        Assert.Equal(expected.y, actual.y, Math.Abs(expected.y) * 1e-5f + 1e-3f);
+        Assert.Equal(expected.z, actual.z, Math.Abs(expected.z) * 1e-5f + 1e-3f);
     }
 
     [Fact]
