@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.IO;
 using UnityEngine;
@@ -119,15 +120,13 @@ public class Building : MonoBehaviour
                         {
                             if (reader.Name.Equals("bottom"))
                             {
-                                // The decimal point is swapped for a comma before Double.Parse, so
-                                // parsing depends on the current culture using a comma separator;
-                                // under a culture that uses a dot the value parses wrongly or
-                                // throws.
-                                bottom = Double.Parse(reader.Value.Replace(".", ","));
+                                // The file writes numbers with a decimal point, so they are
+                                // parsed in the invariant culture, whatever the machine's is.
+                                bottom = Double.Parse(reader.Value, CultureInfo.InvariantCulture);
                             }
                             else if (reader.Name.Equals("right"))
                             {
-                                right = Double.Parse(reader.Value.Replace(".", ","));
+                                right = Double.Parse(reader.Value, CultureInfo.InvariantCulture);
                             }
                         }
                     }
@@ -212,18 +211,18 @@ public class Building : MonoBehaviour
                                         // Latitude offset from the area's bottom edge turned into
                                         // metres: 40008550 / 360 is about 111135 m per degree, so
                                         // 0.001 degrees above bottom gives about 111 m.
-                                        lat = (Double.Parse(reader.Value.Replace(".", ",")) - bottom) * 40008550 / 360;
+                                        lat = (Double.Parse(reader.Value, CultureInfo.InvariantCulture) - bottom) * 40008550 / 360;
                                     }
                                     else if (reader.Name.Equals("lon"))
                                     {
                                         // Longitude is made relative to the area's right edge
                                         // before scaling, so points east of it come out positive
                                         // and points west negative.
-                                        lon = Double.Parse(reader.Value.Replace(".", ",")) - right;
-                                        // Math.Cos takes radians and is given the degree offset
-                                        // itself, so for small offsets the factor stays close to
-                                        // 111321 m per degree.
-                                        double metrs = Math.Cos(lon) * 111321.377778;
+                                        lon = Double.Parse(reader.Value, CultureInfo.InvariantCulture) - right;
+                                        // A degree of longitude is 111321 m at the equator and
+                                        // shrinks by the cosine of the latitude, here the area's
+                                        // bottom edge in radians.
+                                        double metrs = Math.Cos(bottom * Math.PI / 180) * 111321.377778;
                                         lon *= metrs;
                                     }
                                 }
@@ -248,12 +247,12 @@ public class Building : MonoBehaviour
                                 {
                                     if (reader.Name.Equals("lat"))
                                     {
-                                        lat = (Double.Parse(reader.Value.Replace(".", ",")) - bottom) * 40008550 / 360;
+                                        lat = (Double.Parse(reader.Value, CultureInfo.InvariantCulture) - bottom) * 40008550 / 360;
                                     }
                                     else if (reader.Name.Equals("lon"))
                                     {
-                                        lon = Double.Parse(reader.Value.Replace(".", ",")) - right;
-                                        double metrs = Math.Cos(lon) * 111321.377778;
+                                        lon = Double.Parse(reader.Value, CultureInfo.InvariantCulture) - right;
+                                        double metrs = Math.Cos(bottom * Math.PI / 180) * 111321.377778;
                                         lon *= metrs;
                                     }
                                 }
@@ -306,9 +305,9 @@ public class Building : MonoBehaviour
                                     }
                                     else if (levelst)
                                     {
-                                        // int.Parse throws on fractional or non-numeric level
-                                        // values such as "2.5".
-                                        levels = int.Parse(reader.Value);
+                                        // A part level such as "2.5" counts as a whole one; a
+                                        // value that is no number, such as "3;4", keeps the 1.
+                                        levels = Double.TryParse(reader.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double n) ? (int)Math.Ceiling(n) : levels;
                                         levelst = false;
                                     }
                                 }
@@ -454,6 +453,7 @@ public class Building : MonoBehaviour
                         break;
                 }
             }
+            reader.Close();
         }
     }
 
@@ -483,8 +483,7 @@ public class Building : MonoBehaviour
         double Lanes = 1;
         string name_street = "";
 
-        // The highway area file is opened again, but the first reader is not closed before being
-        // replaced in the file loop below.
+        // The highway area file is opened again, and each reader is closed once it is read.
         XmlTextReader reader = new XmlTextReader(new StreamReader(new FileStream(@"highway\area.xml", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None)));
         reader.XmlResolver = null;
 
@@ -503,17 +502,18 @@ public class Building : MonoBehaviour
                         {
                             if (reader.Name.Equals("bottom"))
                             {
-                                bottom = Double.Parse(reader.Value.Replace(".", ","));
+                                bottom = Double.Parse(reader.Value, CultureInfo.InvariantCulture);
                             }
                             else if (reader.Name.Equals("right"))
                             {
-                                right = Double.Parse(reader.Value.Replace(".", ","));
+                                right = Double.Parse(reader.Value, CultureInfo.InvariantCulture);
                             }
                         }
                     }
                     break;
             }
         }
+        reader.Close();
 
         foreach (string path in myFiles)
         {
@@ -554,12 +554,12 @@ public class Building : MonoBehaviour
                             {
                                 if (reader.Name.Equals("lat"))
                                 {
-                                    lat = (Double.Parse(reader.Value.Replace(".", ",")) - bottom) * 40008550 / 360;
+                                    lat = (Double.Parse(reader.Value, CultureInfo.InvariantCulture) - bottom) * 40008550 / 360;
                                 }
                                 else if (reader.Name.Equals("lon"))
                                 {
-                                    lon = Double.Parse(reader.Value.Replace(".", ",")) - right;
-                                    double metrs = Math.Cos(lon) * 111321.377778;
+                                    lon = Double.Parse(reader.Value, CultureInfo.InvariantCulture) - right;
+                                    double metrs = Math.Cos(bottom * Math.PI / 180) * 111321.377778;
                                     lon *= metrs;
                                 }
                             }
@@ -673,7 +673,7 @@ public class Building : MonoBehaviour
                         * 1) Запрограмировать линии отдельно, отделить разрозненные линии, что должны быть едиными
                         * 2) Соединить линии, тем самым сделав связанный объект
                         */
-                        if (verticesList.Count != 2)
+                        if (verticesList.Count > 2)
                         {
                             float l = (float)Math.Sqrt(Math.Pow(verticesList[1].x - verticesList[0].x, 2) + Math.Pow(verticesList[1].z - verticesList[0].z, 2));
                             // Half width of the strip: 3 units per lane split across both sides,
@@ -738,8 +738,8 @@ public class Building : MonoBehaviour
                                 v412 = new Vector3(verticesList[i + 2].x - v22.z * h2, v22.y, verticesList[i + 2].z + v22.x * h2);
 
                                 // The next corner is where the left edge lines of the two segments
-                                // meet, which mitres the joint; parallel segments make the system
-                                // singular.
+                                // meet, which mitres the joint; segments in one line meet where the
+                                // first ends.
                                 vTranfer = Gaus(v3, v4, v32, v42);
                                 vTranfer1 = Gaus(v31, v41, v312, v412);
 
@@ -827,6 +827,9 @@ public class Building : MonoBehaviour
                                     CreateLine(tList, vList, elem.Item3, elem.Item4);
                                 }
                             }
+                            //Обнуление переменных
+                            Lanes = 1;
+                            listCoord.Clear();
                         }
                         /* В случаи если были записаны только 2 вершины, то линия строится без вычислений, 
                          * но в начале которой находится срез угла под 90 градусов
@@ -877,6 +880,7 @@ public class Building : MonoBehaviour
                         break;
                 }
             }
+            reader.Close();
         }
     }
 
@@ -904,13 +908,13 @@ public class Building : MonoBehaviour
         Renderer renderer = zdanie.AddComponent<MeshRenderer>();
 
         MeshCollider meshCollider = zdanie.AddComponent<MeshCollider>();
-        // filter.mesh makes an instance; assigning it to the collider before vertices are set
-        // gives the collider an empty mesh, and convex colliders are limited to 255 triangles.
-        meshCollider.sharedMesh = filter.mesh;
         meshCollider.convex = true;
 
         mesh.vertices = vertices.ToArray();
         mesh.triangles = triangles.ToArray();
+        // The collider is given the mesh once its vertices are set, as it bakes the mesh it is
+        // given; convex colliders are limited to 255 triangles.
+        meshCollider.sharedMesh = filter.mesh;
         renderer.material = materialBuilding;
 
         // Setting renderer.material makes a material copy per object, so the texture change
@@ -978,14 +982,27 @@ public class Building : MonoBehaviour
         freeMemb[1] = -v3.x * v4.z + v3.z * v4.x;
         float[] resMatrix = new float[n];
 
+        // Lines that run on in one line, or nearly (the sine of their angle under 0.01), have no
+        // one meeting point to find: the end of the first line is the corner.
+        float det = matrix[0, 0] * matrix[1, 1] - matrix[0, 1] * matrix[1, 0];
+        if (det * det <= 1e-4f * (matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]) * (matrix[1, 0] * matrix[1, 0] + matrix[1, 1] * matrix[1, 1]))
+        {
+            return new Vector3(v2.x, v1.y, v2.z);
+        }
+        // The row with the larger first coefficient goes first, so a line whose v1.z equals its
+        // v2.z is no zero divisor.
+        if (Math.Abs(matrix[1, 0]) > Math.Abs(matrix[0, 0]))
+        {
+            matrix = new float[,] { { matrix[1, 0], matrix[1, 1] }, { matrix[0, 0], matrix[0, 1] } };
+            freeMemb = new float[] { freeMemb[1], freeMemb[0] };
+        }
+
         for (int k = 0; k < n - 1; k++)
         {
             for (int i = k + 1; i < n; i++)
             {
                 for (int j = k + 1; j < n; j++)
                 {
-                    // No pivoting: if the first line has v1.z equal to v2.z the divisor is zero
-                    // and the result is Infinity or NaN.
                     matrix[i, j] -= matrix[k, j] * (matrix[i, k] / matrix[k, k]);
                 }
                 freeMemb[i] -= freeMemb[k] * matrix[i, k] / matrix[k, k];
@@ -1001,9 +1018,8 @@ public class Building : MonoBehaviour
             }
             resMatrix[i] = (freeMemb[i] - X) / matrix[i, i];
         }
-        // Height is always 0.1, the road level, so a footway joint set at 0.11 drops to 0.1 at its
-        // corners.
-        Vector3 xx = new Vector3(resMatrix[0], 0.1f, resMatrix[1]);
+        // The corner keeps the lines' height, 0.11 for a footway and 0.1 for a road.
+        Vector3 xx = new Vector3(resMatrix[0], v1.y, resMatrix[1]);
         return xx;
     }
 

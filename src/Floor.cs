@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Xml;
 using System.IO;
 using System.Collections.Generic;
@@ -61,22 +62,21 @@ public class Floor : MonoBehaviour
                         {
                             if (reader.Name.Equals("bottom"))
                             {
-                                // Swapping "." for "," makes Double.Parse read the value with a
-                                // comma decimal separator, so the result depends on the current
-                                // culture.
-                                bottom = Double.Parse(reader.Value.Replace(".", ","));
+                                // The file writes numbers with a decimal point, so they are
+                                // parsed in the invariant culture, whatever the machine's is.
+                                bottom = Double.Parse(reader.Value, CultureInfo.InvariantCulture);
                             }
                             else if (reader.Name.Equals("left"))
                             {
-                                left = Double.Parse(reader.Value.Replace(".", ","));
+                                left = Double.Parse(reader.Value, CultureInfo.InvariantCulture);
                             }
                             else if (reader.Name.Equals("top"))
                             {
-                                var y1 = (Double.Parse(reader.Value.Replace(".", ",")) - bottom) * 40008550 / 360;
+                                var y1 = (Double.Parse(reader.Value, CultureInfo.InvariantCulture) - bottom) * 40008550 / 360;
                             }
                             else if (reader.Name.Equals("right"))
                             {
-                                right = Double.Parse(reader.Value.Replace(".", ","));
+                                right = Double.Parse(reader.Value, CultureInfo.InvariantCulture);
                                 right -= left;
                             }
                             var t = Math.Cos(y) * 111321.377778;
@@ -96,7 +96,7 @@ public class Floor : MonoBehaviour
                         {
                             if (reader.Name.Equals("lat"))
                             {
-                                x = Double.Parse(reader.Value.Replace(".", ","));
+                                x = Double.Parse(reader.Value, CultureInfo.InvariantCulture);
                                 // Turns the latitude offset from bottom into metres at
                                 // 40008550/360 m per degree, e.g. 0.001 degrees gives about 111.1
                                 // m.
@@ -104,9 +104,11 @@ public class Floor : MonoBehaviour
                             }
                             else if (reader.Name.Equals("lon"))
                             {
-                                y = Double.Parse(reader.Value.Replace(".", ","));
+                                y = Double.Parse(reader.Value, CultureInfo.InvariantCulture);
                                 y -= left;
-                                var t = Math.Cos(y) * 111321.377778;
+                                // A degree of longitude is 111321 m at the equator and shrinks
+                                // by the cosine of the latitude, here the bottom edge's.
+                                var t = Math.Cos(bottom * Math.PI / 180) * 111321.377778;
                                 y *= t;
                             }
                         }
@@ -155,7 +157,9 @@ public class Floor : MonoBehaviour
                                 }
                                 else if (bl1)
                                 {
-                                    levels = Int32.Parse(reader.Value);
+                                    // A part level counts as a whole one; a value that is no
+                                    // number, such as "3;4", keeps the 1.
+                                    levels = Double.TryParse(reader.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double n) ? (int)Math.Ceiling(n) : levels;
                                     bl1 = false;
                                 }
                             }
@@ -178,6 +182,7 @@ public class Floor : MonoBehaviour
                     break;
             }
         }
+        reader.Close();
 
         // Starts the bounds from the first entry's first point. This throws if no entry was stored
         // or the first entry has no points.
@@ -190,7 +195,7 @@ public class Floor : MonoBehaviour
         
         for (int i = 0; i < master_arr.Count - 1; i++)
         {
-            for (int ii = 1; ii < master_arr[i].Item2.Length; ii++)
+            for (int ii = 0; ii < master_arr[i].Item2.Length; ii++)
             {
                 if (master_arr[i].Item2[ii][0, 0] >max_x)
                 {

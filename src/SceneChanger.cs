@@ -9,6 +9,7 @@ public class SceneChanger : MonoBehaviour
 
     public void ChangeScene(string sceneName)
     {
+        myProcess?.Dispose();
         myProcess =Process.Start(@"Release\osm.exe");
         // Blocks until osm.exe exits, so the converter's output exists before the next scene
         // loads.
