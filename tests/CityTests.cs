@@ -101,7 +101,7 @@ public class CityTests
                 + Nds("55.7502,37.6000 55.7502,37.6005 55.7506,37.6005 55.7506,37.6000 55.7502,37.6000")
                 + "<member type='way' ref='32' role='inner'/>" + Nds("55.7503,37.6002 55.7503,37.6003 55.7504,37.6003 55.7503,37.6002")
                 + Tags("building=yes addr:street=Мира addr:housenumber=9") + "</relation>");
-            // Two roads in a root element, whose end tag follows the way's.
+            // Roads 4 and 6 each sit in a root element, whose end tag follows the way's.
             File.WriteAllText("highway/4.xml", "<osm><way id='4'>" + Nds("55.7505,37.6030 55.7515,37.6040 55.7510,37.6050") + Tags("highway=primary lanes=2 name:ru=Садовая") + "</way></osm>");
             File.WriteAllText("highway/5.xml", "<way id='5'>" + Nds("55.7520,37.6010 55.7540,37.6020") + Tags("highway=footway") + "</way>");
             File.WriteAllText("highway/6.xml", "<osm><way id='6'>" + Nds("55.7525,37.6030 55.7530,37.6045") + Tags("highway=service") + "</way></osm>");
