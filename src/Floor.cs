@@ -31,11 +31,7 @@ public class Floor : MonoBehaviour
         // OpenOrCreate makes an empty file if none exists, and FileShare.None keeps other
         // processes from opening it while it is read here.
         var stream = new FileStream("building.xml", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
-        var reader1 = new StreamReader(stream);
-
-        XmlTextReader reader = new XmlTextReader("qwe");
-
-        reader = new XmlTextReader(reader1);
+        XmlTextReader reader = new XmlTextReader(new StreamReader(stream));
         print("file found");
 
         // Each entry holds the way id, its point pairs, the level count, the street and the house
@@ -79,8 +75,7 @@ public class Floor : MonoBehaviour
                                 right = Double.Parse(reader.Value, CultureInfo.InvariantCulture);
                                 right -= left;
                             }
-                            var t = Math.Cos(y) * 111321.377778;
-                            right *= t;
+                            right *= Math.Cos(y) * 111321.377778;
                         }
                     }
                     else if (reader.Name.Equals("way"))
@@ -108,14 +103,12 @@ public class Floor : MonoBehaviour
                                 y -= left;
                                 // A degree of longitude is 111321 m at the equator and shrinks
                                 // by the cosine of the latitude, here the bottom edge's.
-                                var t = Math.Cos(bottom * Math.PI / 180) * 111321.377778;
-                                y *= t;
+                                y *= Math.Cos(bottom * Math.PI / 180) * 111321.377778;
                             }
                         }
                         // Each point is stored as a 1x2 array: [0,0] is the north offset and [0,1]
                         // is the scaled east offset.
-                        var t1 = new double[,] { { x, y } };
-                        arr.Add(t1);
+                        arr.Add(new double[,] { { x, y } });
                     }
                     else if (reader.Name.Equals("tag"))
                     {
@@ -174,9 +167,7 @@ public class Floor : MonoBehaviour
                     {
                         arr.RemoveAt(arr.Count - 1);
                     }
-                    var a1 = arr.ToArray();
-                    (int, double[][,], int, string, string) a2 = (id, a1, levels, street, houseNumber);
-                    master_arr.Add(a2);
+                    master_arr.Add((id, arr.ToArray(), levels, street, houseNumber));
                     levels = 1;
                     arr.Clear();
                     break;
