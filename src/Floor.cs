@@ -114,46 +114,46 @@ public class Floor : MonoBehaviour
                     {
                         // The flags remember which key a tag named, so its following v attribute
                         // goes to the right field. This needs k to come before v.
-                        bool bl1 = false;
-                        bool bl2 = false;
-                        bool bl3 = false;
+                        bool levelst = false;
+                        bool ast = false;
+                        bool ahn = false;
                         while (reader.MoveToNextAttribute())
                         {
                             if (reader.Name.Equals("k"))
                             {
                                 if (reader.Value.Equals("building:levels"))
                                 {
-                                    bl1 = true;
+                                    levelst = true;
                                 }
                                 else if (reader.Value.Equals("addr:street"))
                                 {
-                                    bl2 = true;
+                                    ast = true;
                                 }
                                 else if (reader.Value.Equals("addr:housenumber"))
                                 {
-                                    bl3 = true;
+                                    ahn = true;
                                 }
                             }
                             
                             
                             if (reader.Name.Equals("v"))
                             {
-                                if (bl3)
+                                if (ahn)
                                 {
                                     houseNumber = reader.Value;
-                                    bl3 = false;
+                                    ahn = false;
                                 }
-                                else if (bl2)
+                                else if (ast)
                                 {
                                     street = reader.Value;
-                                    bl2 = false;
+                                    ast = false;
                                 }
-                                else if (bl1)
+                                else if (levelst)
                                 {
                                     // A part level counts as a whole one; a value that is no
                                     // number, such as "3;4", keeps the 1.
                                     levels = Double.TryParse(reader.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double n) ? (int)Math.Ceiling(n) : levels;
-                                    bl1 = false;
+                                    levelst = false;
                                 }
                             }
                         }
