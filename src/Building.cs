@@ -319,8 +319,7 @@ public class Building : MonoBehaviour
                         // end tags are ignored here.
                         if (reader.Name.Equals("way") || reader.Name.Equals("relation"))
                         {
-                            double[][,] lx = listCoord.ToArray();
-                            (int, double[][,], int, string, string) elem = (id, lx, levels, addr_street, addr_house_number);
+                            (int, double[][,], int, string, string) elem = (id, listCoord.ToArray(), levels, addr_street, addr_house_number);
 
                             /* Далее идут циклы проверяющие выходит ли координата выход за область,
                              * для дальнейшего определения, что здание нам вообще нужно или его координаты находятся сильно за пределами области
@@ -369,7 +368,6 @@ public class Building : MonoBehaviour
                             Z /= t;
 
 
-                            List<Vector3> ls = new List<Vector3>();
                             List<int> trianglesList = new List<int>();
                             List<Vector3> verticesList = new List<Vector3>();
                             List<Vector3> allvertices = new List<Vector3> { };
@@ -623,8 +621,7 @@ public class Building : MonoBehaviour
                     // a way, so closing tags of nd or tag elements also build geometry from the
                     // points collected so far.
                     case XmlNodeType.EndElement: //Конец элемента
-                        double[][,] lx = listCoord.ToArray();
-                        (int, double[][,], double, string) elem = (id, lx, Lanes, name_street);
+                        (int, double[][,], double, string) elem = (id, listCoord.ToArray(), Lanes, name_street);
 
                         /* Далее идут циклы проверяющие выходит ли координата выход за область,
                          * для дальнейшего определения, что здание нам вообще нужно или его координаты находятся сильно за пределами области
@@ -1019,8 +1016,7 @@ public class Building : MonoBehaviour
             resMatrix[i] = (freeMemb[i] - X) / matrix[i, i];
         }
         // The corner keeps the lines' height, 0.11 for a footway and 0.1 for a road.
-        Vector3 xx = new Vector3(resMatrix[0], v1.y, resMatrix[1]);
-        return xx;
+        return new Vector3(resMatrix[0], v1.y, resMatrix[1]);
     }
 
     // Update is called once per frame
