@@ -568,7 +568,7 @@ public class Building : MonoBehaviour
                         {
 
                             bool lanes = false;
-                            bool ahn = false;
+                            bool name_ru = false;
                             bool tipe = false;
 
                             while (reader.MoveToNextAttribute()) // Читаем атрибуты
@@ -581,7 +581,7 @@ public class Building : MonoBehaviour
                                     }
                                     else if (reader.Value.Equals("name:ru"))
                                     {
-                                        ahn = true;
+                                        name_ru = true;
                                     }
                                     else if (reader.Value.Equals("highway"))
                                     {
@@ -591,10 +591,10 @@ public class Building : MonoBehaviour
                                 }
                                 if (reader.Name.Equals("v"))
                                 {
-                                    if (ahn)
+                                    if (name_ru)
                                     {
                                         name_street = reader.Value;
-                                        ahn = false;
+                                        name_ru = false;
                                     }
                                     else if (lanes)
                                     {
@@ -925,19 +925,19 @@ public class Building : MonoBehaviour
 
     private void CreateLine(List<int> triangles, List<Vector3> vertices, double lines, string street_name)
     {
-        GameObject zdanie = new GameObject();
+        GameObject doroga = new GameObject();
         if (street_name.Equals(""))
         {
-            zdanie.name = "Дорога";
+            doroga.name = "Дорога";
         }
         else
         {
-            zdanie.name = street_name;
+            doroga.name = street_name;
         }
 
-        MeshFilter filter = zdanie.AddComponent<MeshFilter>();
+        MeshFilter filter = doroga.AddComponent<MeshFilter>();
         Mesh mesh = filter.mesh;
-        Renderer renderer = zdanie.AddComponent<MeshRenderer>();
+        Renderer renderer = doroga.AddComponent<MeshRenderer>();
 
         if (street_name.Equals("Тротуар"))
         {
